@@ -1,0 +1,8 @@
+using System.Windows;
+
+namespace NetworkUpdater
+{
+    public partial class App : Application
+    {
+    }
+}
