@@ -22,7 +22,7 @@ namespace NetworkUpdater.Classess
                 var baseDirectory = AppDomain.CurrentDomain.BaseDirectory;
                 var updaterName = Path.GetFileName(Assembly.GetEntryAssembly().Location);
                 var files = Directory.GetFiles(baseDirectory)
-                    .Where(q => (Path.GetExtension(q).ToLower() == ".dll" || Path.GetExtension(q).ToLower() == ".exe") && Path.GetFileName(q) != updaterName)
+                    .Where(q => new[] { ".dll", ".exe" }.Contains(Path.GetExtension(q).ToLower()) && Path.GetFileName(q) != updaterName)
                     .Select(q => Path.GetFileName(q)).ToList();
                 var createDBText = Path.Combine(baseDirectory, "CreateDBText");
                 if (Directory.Exists(createDBText))
