@@ -187,6 +187,7 @@ namespace NetworkUpdater
             foreach (var item in Process.GetProcessesByName("Asan7"))
             {
                 item.Kill();
+                item.WaitForExit();
             }
         }
 
