@@ -29,7 +29,7 @@ namespace NetworkUpdater
                 var conf = File.ReadAllLines("config.txt");
                 if (conf.Count() > 0)
                 {
-                    lblPath.Text = "Path:" + conf[0].ToString();
+                    lblPath.Text = "Path:" + conf[0];
                 }
                 if (conf.Count() > 1)
                 {
@@ -198,8 +198,6 @@ namespace NetworkUpdater
             var localDbFiles = Directory.GetFiles(destination);
             foreach (var item in netDbFiles)
             {
-                var extention = Path.GetExtension(item).ToLower();
-
                 var localFile = localDbFiles.Where(q => Path.GetFileName(q) == Path.GetFileName(item));
                 if (!localFile.Any())
                 {
