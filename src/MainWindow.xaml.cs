@@ -95,16 +95,16 @@ namespace NetworkUpdater
                 try
                 {
                     KillProcess();
-                    var netDbFiles = Directory.GetFiles(NetPath);
-                    var localDbFiles = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory);
-                    foreach (var item in netDbFiles)
+                    var netFiles = Directory.GetFiles(NetPath);
+                    var localFiles = Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory);
+                    foreach (var item in netFiles)
                     {
                         var extention = Path.GetExtension(item).ToLower();
                         switch (extention)
                         {
                             case ".dll":
                             case ".exe":
-                                var localFile = localDbFiles.Where(q => Path.GetFileName(q) == Path.GetFileName(item));
+                                var localFile = localFiles.Where(q => Path.GetFileName(q) == Path.GetFileName(item));
                                 if (!localFile.Any())
                                 {
                                     File.Copy(item, AppDomain.CurrentDomain.BaseDirectory + "\\" + Path.GetFileName(item));
@@ -226,19 +226,19 @@ namespace NetworkUpdater
 
         }
 
-        private bool DeleteFile(string v)
+        private bool DeleteFile(string path)
         {
-            if (File.Exists(v)) File.Delete(v);
-            if (File.Exists(v))
+            if (File.Exists(path)) File.Delete(path);
+            if (File.Exists(path))
                 return false;
             else return true;
         }
 
-        public void Add_to_Preview(string v)
+        public void Add_to_Preview(string message)
         {
             lst1.Dispatcher.Invoke(() =>
                 {
-                    lst1.Items.Insert(0, v);
+                    lst1.Items.Insert(0, message);
                 });
         }
 
